@@ -27,7 +27,11 @@ static bool Play(string[] words)
     float[] numbers = new float[words.Length - 1];
     for (int i = 1; i < words.Length; i++)
     {
-        float.TryParse(words[i], NumberStyles.Float, CultureInfo.InvariantCulture, out numbers[i - 1]);
+        if (words[0] != "show" && !float.TryParse(words[i], NumberStyles.Float, CultureInfo.InvariantCulture, out numbers[i - 1]))
+        {
+            numbers = new float[0];
+            break;
+        }
     }
     switch (words[0])
     {

@@ -193,7 +193,6 @@ namespace UnityEngine
         public Vector3 localScale { get; set; } = new Vector3(1f, 1f, 1f);
         public Transform parent { get; private set; }
         public Transform root => parent == null ? this : parent.root;
-        public int childCount => _children.Count;
 
         public Vector3 lossyScale => parent == null ? localScale : Scale(parent.lossyScale, localScale, false);
 
