@@ -124,7 +124,8 @@ namespace UnityEngine
                     Collider2D b = colliders[j];
                     Rigidbody2D bodyA = a.GetComponent<Rigidbody2D>();
                     Rigidbody2D bodyB = b.GetComponent<Rigidbody2D>();
-                    if (!a.Eligible || !b.Eligible || (bodyA == null && bodyB == null) || bodyA == bodyB
+                    // Two colliders without a body, or on the same one, never meet.
+                    if (!a.Eligible || !b.Eligible || bodyA == bodyB
                         || ((Vector2)(a.transform.position - b.transform.position)).magnitude > a.WorldRadius + b.WorldRadius + CONTACT_TOLERANCE)
                     {
                         continue;
