@@ -29,8 +29,8 @@ public class Player : MonoBehaviour
     private Animator _animatorFront;
 
     /// <summary>
-    /// After landing, further landings are ignored for 0.5 s, so a brief bounce off the ground does
-    /// not register again.
+    /// After landing or jumping, further landings are ignored for 0.5 s, so a brief bounce off the
+    /// ground, or the ground check still touching it as a jump starts, does not register again.
     /// </summary>
     private float currentGroundedDelay = 0f;
     private const float GROUNDED_DELAY = 0.5f;
@@ -190,6 +190,7 @@ public class Player : MonoBehaviour
                 // Cleared at once so the jump animation starts this frame, before FixedUpdate
                 // checks the ground again.
                 isGrounded = false;
+                currentGroundedDelay = GROUNDED_DELAY;
                 _rigidbody2D.velocity = new Vector2(_rigidbody2D.velocity.x, PLAYER_JUMP_SPEED);
                 Sounds.PlaySound(_audioSource, SoundPlayerJump, 1f);
             }

@@ -134,6 +134,13 @@ public class GameTests : IDisposable
         Assert.Equal(0.15f, At("Player").y, 2);
         (string clip, float volume, string source) landing = _sounds.Single(sound => sound.clip == "Landing");
         Assert.InRange(landing.volume, 0.1f, 0.2f);
+
+        Frames(25);
+        Press(KeyCode.Space, 1);
+        Frames(1);
+        Assert.Equal("Jump", Get<Animator>("Player/SpriteBack").CurrentState);
+        Press(KeyCode.W, 1);
+        Assert.Equal(2, Played("Jump"));
     }
 
     [Fact]
