@@ -103,9 +103,9 @@ public class GameItem : MonoBehaviour
 
         // Hits below speed 1 are silent; volume rises linearly to full at 10, so 5.5 gives 0.5,
         // and above 10 it stays at 1.
-        if (impactVelocity >= 1)
+        if (impactVelocity >= Sounds.MIN_VELOCITY_FOR_SOUND)
         {
-            float volumeCoefficient = Mathf.Lerp(0f, 1f, (impactVelocity - 1) / (10 - 1));
+            float volumeCoefficient = Mathf.Lerp(0f, 1f, (impactVelocity - Sounds.MIN_VELOCITY_FOR_SOUND) / (Sounds.MAX_VELOCITY_FOR_SOUND - Sounds.MIN_VELOCITY_FOR_SOUND));
             Sounds.PlaySound(_audioSource, SoundsItemHit, volumeCoefficient);
         }
     }

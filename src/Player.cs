@@ -294,9 +294,9 @@ public class Player : MonoBehaviour
         // playing sound with volume depending on crash velocity
         float impactVelocity = col.relativeVelocity.magnitude;
 
-        if (impactVelocity >= 1)
+        if (impactVelocity >= Sounds.MIN_VELOCITY_FOR_SOUND)
         {
-            float volumeCoefficient = Mathf.Lerp(0f, 1f, (impactVelocity - 1) / (10 - 1));
+            float volumeCoefficient = Mathf.Lerp(0f, 1f, (impactVelocity - Sounds.MIN_VELOCITY_FOR_SOUND) / (Sounds.MAX_VELOCITY_FOR_SOUND - Sounds.MIN_VELOCITY_FOR_SOUND));
             Sounds.PlaySound(_audioSource, SoundPlayerLanding, volumeCoefficient);
         }
     }
