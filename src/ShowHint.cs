@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class ShowHint : MonoBehaviour {
 	
-	private const float INVENTORY_REVEAL_ANIMATION_SPEED = 2.5f;
+	private const float HINT_REVEAL_ANIMATION_SPEED = 2.5f;
 
 	private TextMeshPro _textMeshPro;
 	private bool HintRevealed;
@@ -26,7 +26,7 @@ public class ShowHint : MonoBehaviour {
 		if (HintRevealed) {
 			if (HintRevealAnimation > 0) {
 				updateHintReveal = true;
-				HintRevealAnimation -= INVENTORY_REVEAL_ANIMATION_SPEED * Time.deltaTime;
+				HintRevealAnimation -= HINT_REVEAL_ANIMATION_SPEED * Time.deltaTime;
 				if (HintRevealAnimation < 0) {
 					HintRevealAnimation = 0f;
 				}
@@ -34,7 +34,7 @@ public class ShowHint : MonoBehaviour {
 		} else {
 			if (HintRevealAnimation < 1) {
 				updateHintReveal = true;
-				HintRevealAnimation += INVENTORY_REVEAL_ANIMATION_SPEED * Time.deltaTime;
+				HintRevealAnimation += HINT_REVEAL_ANIMATION_SPEED * Time.deltaTime;
 				if (HintRevealAnimation > 1) {
 					HintRevealAnimation = 1;
 				}
