@@ -8,7 +8,7 @@ public class FairyFly : MonoBehaviour
     private Transform _transform;
 
     private const float ANIMATION_SPEED = 1.5f;
-    private const float FLY_RADUS = 0.04f;
+    private const float FLY_RADIUS = 0.04f;
     private float currentAnimation;
 
     // Start is called before the first frame update
@@ -30,6 +30,6 @@ public class FairyFly : MonoBehaviour
             currentAnimation += 2 * Mathf.PI;
         }
 
-        _transform.localPosition = new Vector3(Mathf.Cos(currentAnimation), Mathf.Sin(currentAnimation), 0f) * FLY_RADUS;
+        _transform.localPosition = new Vector3(Mathf.Cos(currentAnimation), Mathf.Sin(currentAnimation), 0f) * FLY_RADIUS;
     }
 }
